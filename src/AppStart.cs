@@ -77,7 +77,7 @@ namespace MelnoVia.AppUpdater
             }
         }
 
-        private static void RunExe(string strDebugUrl)
+        private static void RunExe(string arguments)
         {
             try
             {
@@ -102,7 +102,7 @@ namespace MelnoVia.AppUpdater
                             File.Move(xpdll, xpdll2);
                         }
                     }
-                    Process.Start(exe, strDebugUrl);
+                    Process.Start(exe, arguments);
                 }
             }
 			catch (Exception e) 
