@@ -89,17 +89,17 @@ namespace MelnoVia.AppUpdater
                     if (!IsWin7System)
                     {
                         string xpdll = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "NetDimension.NanUI.XP.dll");
-                        string xpdll2 = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "NetDimension.NanUI.dll");
+                        string nanuiDll = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "NetDimension.NanUI.dll");
                         if (File.Exists(xpdll))
                         {
-                            if (File.Exists(xpdll2))
+                            if (File.Exists(nanuiDll))
                             {
-                                File.Delete(xpdll2);
+                                File.Delete(nanuiDll);
                             }
                             // Replaces NetDimension.NanUI.dll with the XP build under the same
                             // name, so MelnoVia.exe loads it. The XP file is consumed by the move,
                             // so later runs skip this step.
-                            File.Move(xpdll, xpdll2);
+                            File.Move(xpdll, nanuiDll);
                         }
                     }
                     Process.Start(exe, arguments);
